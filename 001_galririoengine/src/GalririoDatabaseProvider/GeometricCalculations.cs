@@ -1,0 +1,14 @@
+namespace GalririoDatabaseProvider
+{
+    /// <summary>
+    /// This class has no members yet.
+    /// </summary>
+    class GeometricCalculations
+    {
+        public GeometricCalculations()
+        {
+        }
+
+
+    }
+}

@@ -1,0 +1,6 @@
+namespace galririo_engine.Models.CableList
+{
+    public class Feather : Cable
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace galririo_engine.Models.FloorPlans
+{
+    /// <summary>
+    /// Класс символа.
+    /// </summary>
+    public class Symbol
+    {
+    }
+}

@@ -1,0 +1,28 @@
+using evnevia.ViewModels.EquipmentList;
+using System.Windows.Input;
+
+namespace evnevia.Commands.EquipmentList
+{
+    /// <summary>
+    /// Rescans the drawing's devices behind a wait cursor.
+    /// </summary>
+    class ScanDrawingEquipmentListCommand : BaseCommand
+    {
+        private readonly EquipmentListPageViewModel _equipmentListPageViewModel;
+        public ScanDrawingEquipmentListCommand(EquipmentListPageViewModel equipmentListPageViewModel) { 
+            _equipmentListPageViewModel = equipmentListPageViewModel;
+        }
+
+        public override void Execute(object parameter)
+        {
+            try
+            {
+                Mouse.OverrideCursor = Cursors.Wait;
+                _equipmentListPageViewModel.UpdateDevices();
+            }
+            catch { } finally { Mouse.OverrideCursor = null; }
+
+
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace evnevia.Views
+{
+    public partial class FloorPlansPageView : Page
+    {
+        /// <summary>
+        /// Code-behind only loads the page's XAML; no logic lives here.
+        /// </summary>
+        public FloorPlansPageView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,10 @@
+using evnevia.ViewModels;
+using evnevia.ViewModels.EquipmentList;
+using evnevia.ViewModels.Files;
+
+namespace evnevia.Views
+{
+    public partial class SyncAttributesWindowView
+    {
+    }
+}
