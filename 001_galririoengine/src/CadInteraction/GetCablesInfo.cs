@@ -1,4 +1,3 @@
-using galririo_engine.ApplicationGlobal;
 using galririo_engine.Models.CableList;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;

@@ -1,5 +1,4 @@
 using Autodesk.AutoCAD.DatabaseServices;
-using galririo_engine.ApplicationGlobal;
 using galririo_engine.Models.EquipmentList;
 using galririo_engine.Models.FloorPlans;
 using static galririo_engine.CadInteraction.GetComponents;

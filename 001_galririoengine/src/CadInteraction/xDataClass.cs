@@ -1,4 +1,3 @@
-using galririo_engine.ApplicationGlobal;
 using Autodesk.AutoCAD.DatabaseServices;
 using System;
 using System.Collections.Generic;

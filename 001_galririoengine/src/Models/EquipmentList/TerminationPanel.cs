@@ -13,6 +13,11 @@ namespace galririo_engine.Models.EquipmentList
     /// </summary>
     class TerminationPanel : Panel
     {
+        public override string GetConnections()
+        {
+            throw new NotImplementedException();
+        }
+
         public override void GetDescription()
         {
 
