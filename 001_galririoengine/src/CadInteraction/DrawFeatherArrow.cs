@@ -503,6 +503,101 @@ namespace galririo_engine.CadInteraction
         }
 
         /// <summary>
+        /// Same flow as DrawRectangle, but the rectangle's corners are rounded. The side pairs are
+        /// those of DrawRectangle: IN/IN, OUT/OUT and IN/OUT keep their sides, and any other pair
+        /// is drawn as OUT/IN.
+        /// </summary>
+        public static bool DrawRoundedRectangle(Device deviceFrom, Device deviceTo, Connector ciIN, Connector ciOUT, string sideFrom, string sideTo, string cableNumber)
+        {
+            using (var dbOut = new Database(false, true))
+            {
+                // Attempt to open the AutoCAD drawing file
+                try
+                {
+                    dbOut.ReadDwgFile(deviceFrom.DWG, FileShare.ReadWrite, false, "");
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show("Could not read the source file");
+                }
+                using (var dbIn = new Database(false, true))
+                {
+                    try
+                    {
+                        dbIn.ReadDwgFile(deviceTo.DWG, FileShare.ReadWrite, false, "");
+                    }
+                    catch (Exception ex)
+                    {
+                        MessageBox.Show("Could not read the destination file");
+                    }
+
+                    if (IsFileLocked(deviceFrom.DWG) || IsFileLocked(deviceTo.DWG))
+                    {
+                        System.Windows.MessageBox.Show("1 or 2 files are open in the editor. Operation aborted.");
+                        return false;
+                    }
+
+                    var sideOut = sideFrom == "IN" && (sideTo == "IN" || sideTo == "OUT") ? "IN" : "OUT";
+                    var sideIn = sideTo == "OUT" && (sideFrom == "IN" || sideFrom == "OUT") ? "OUT" : "IN";
+
+                    using (Transaction transaction = dbOut.TransactionManager.StartTransaction())
+                    {
+                    using (Transaction transactionIn = dbIn.TransactionManager.StartTransaction())
+                    {
+                        var closestPointOut = new Point3d(ciOUT.X, ciOUT.Y, 0);
+                        var closestPointIn = new Point3d(ciIN.X, ciIN.Y, 0);
+
+
+                        BlockTable bt = transaction.GetObject(dbOut.BlockTableId, OpenMode.ForRead) as BlockTable;
+                        BlockTableRecord btr = transaction.GetObject(bt[BlockTableRecord.ModelSpace], OpenMode.ForWrite) as BlockTableRecord;
+
+                        BlockTable btIn = transactionIn.GetObject(dbIn.BlockTableId, OpenMode.ForRead) as BlockTable;
+                        BlockTableRecord btrIn = transactionIn.GetObject(btIn[BlockTableRecord.ModelSpace], OpenMode.ForWrite) as BlockTableRecord;
+
+                        // As in DrawRectangle, an IN tag is mirrored on the source drawing and an
+                        // OUT tag on the destination drawing, and the cable number sits 13 units
+                        // left of an IN connector or 5 units right of an OUT connector.
+                        CreateRoundedRectangle(closestPointOut, transaction, dbOut, sideOut, sideOut == "IN", cableNumber, ciIN, ciOUT, deviceFrom, deviceTo);
+                        var idMTextOut = AddMText(new Point3d(closestPointOut.X + (sideOut == "IN" ? -13 : 5), closestPointOut.Y + 2, 0), cableNumber, transaction, btr);
+                        CreateRoundedRectangle(closestPointIn, transactionIn, dbIn, sideIn, sideIn == "OUT", cableNumber, ciIN, ciOUT, deviceFrom, deviceTo);
+                        var idMTextIn = AddMText(new Point3d(closestPointIn.X + (sideIn == "IN" ? -13 : 5), closestPointIn.Y + 2, 0), cableNumber, transactionIn, btrIn);
+
+                        var xData = new xDataClass();
+                        var conStrOut = $"{deviceFrom.Sysname}|{ciOUT.ConnectorInfo}|{ciOUT.Description}||{deviceFrom.Location}|{deviceFrom.Model}";
+                        var conStrIn = $"{deviceTo.Sysname}|{ciIN.ConnectorInfo}|{ciIN.Description}||{deviceTo.Location}|{deviceTo.Model}";
+
+                        xData.AttachXDataToSelectionSetObjects(cableNumber, conStrOut, conStrIn, idMTextOut, dbOut);
+                        xData.AttachXDataToSelectionSetObjects(cableNumber, conStrOut, conStrIn, idMTextIn, dbIn);
+
+                        transactionIn.Commit();
+                    }
+                    transaction.Commit();
+                    }
+
+
+                    try
+                    {
+                        dbIn.SaveAs(deviceTo.DWG, DwgVersion.AC1032);
+                    }
+                    catch (Exception ex)
+                    {
+                        MessageBox.Show("Destination file was opened in the editor.");
+                    }
+                }
+                try
+                {
+                    dbOut.SaveAs(deviceFrom.DWG, DwgVersion.AC1032);
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show("Source file was opened in the editor.");
+                }
+
+                return true;
+            }
+        }
+
+        /// <summary>
         /// Same flow as DrawRectangle, but the tag has pointed ends. Its text is also the far
         /// device's system name and device Description.
         /// </summary>
@@ -1039,6 +1134,62 @@ namespace galririo_engine.CadInteraction
             }
         }
 
+
+        /// <summary>
+        /// handle the creation of a rounded rectangle at the end where the cursor has clicked
+        /// </summary>
+        /// <param name="closestPoint"></param>
+        /// <param name="tr"></param>
+        /// <param name="db"></param>
+        /// <param name="side"></param>
+        /// <param name="mirror">when opening the destination</param>
+        /// <param name="cableNumber"></param>
+        public static void CreateRoundedRectangle(Point3d closestPoint, Transaction tr, Database db, string side, bool mirror, string cableNumber, Connector ciIn, Connector ciOut, Device dvOut, Device dvIn)
+        {
+            double offsetY = 1.6;
+            // Each corner is a quarter circle of radius 0.8. A bulge of tan(22.5°) bends a segment
+            // into a quarter circle; it is negative when the tag runs to the left, which turns the
+            // outline the other way round.
+            double radius = offsetY / 2;
+            double direction = side == "OUT" ? 1 : -1;
+            double bulge = Math.Tan(Math.PI / 8) * direction;
+
+
+            BlockTable bt = tr.GetObject(db.BlockTableId, OpenMode.ForRead) as BlockTable;
+            BlockTableRecord btr = tr.GetObject(bt[BlockTableRecord.ModelSpace], OpenMode.ForWrite) as BlockTableRecord;
+
+            // The tag names the same device as CreateRectangle's: dvOut for a mirrored OUT tag or
+            // an IN tag that is not mirrored, dvIn otherwise.
+            var device = (side == "OUT") == mirror ? dvOut : dvIn;
+            var content = $"{device.Sysname} {device.Description}";
+            double length = GetStringLength(content);
+            var pointOut = new Point3d(closestPoint.X + 25 * direction, closestPoint.Y, 0);
+            double farX = pointOut.X + length * direction;
+
+            using (Polyline pline = new Polyline())
+            {
+                pline.AddVertexAt(0, new Point2d(closestPoint.X, closestPoint.Y), 0, 0, 0);
+                pline.AddVertexAt(1, new Point2d(pointOut.X, pointOut.Y), 0, 0, 0);
+                pline.AddVertexAt(2, new Point2d(pointOut.X, pointOut.Y - offsetY + radius), bulge, 0, 0);
+                pline.AddVertexAt(3, new Point2d(pointOut.X + radius * direction, pointOut.Y - offsetY), 0, 0, 0);
+                pline.AddVertexAt(4, new Point2d(farX - radius * direction, pointOut.Y - offsetY), bulge, 0, 0);
+                pline.AddVertexAt(5, new Point2d(farX, pointOut.Y - offsetY + radius), 0, 0, 0);
+                pline.AddVertexAt(6, new Point2d(farX, pointOut.Y + offsetY - radius), bulge, 0, 0);
+                pline.AddVertexAt(7, new Point2d(farX - radius * direction, pointOut.Y + offsetY), 0, 0, 0);
+                pline.AddVertexAt(8, new Point2d(pointOut.X + radius * direction, pointOut.Y + offsetY), bulge, 0, 0);
+                pline.AddVertexAt(9, new Point2d(pointOut.X, pointOut.Y + offsetY - radius), 0, 0, 0);
+                pline.AddVertexAt(10, new Point2d(pointOut.X, pointOut.Y), 0, 0, 0);
+
+                // Create MText
+                CreateMText(side == "OUT" ? pointOut : new Point3d(pointOut.X - length, pointOut.Y, 0), tr, db, content, side != "OUT", cableNumber);
+
+                btr.AppendEntity(pline);
+                tr.AddNewlyCreatedDBObject(pline, true);
+
+                var xData = new xDataClass();
+                xData.AttachXDataToSelectionSetObjects(cableNumber, pline.ObjectId, db);
+            }
+        }
 
         /// <summary>
         /// handle the creation of a hexagon at the end where the cursor has clicked
