@@ -1,5 +1,4 @@
 using galririo_engine;
-using galririo_engine.AvCoreTypes;
 using evnevia.Models;
 using evnevia.SQLite;
 using evnevia.ViewModels;

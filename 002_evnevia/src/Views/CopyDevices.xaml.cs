@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using galririo_engine.Models.EquipmentList;
 using galririo_engine.CadInteraction;
 using evnevia.ViewModels.EquipmentList;
-using evnevia.ViewModels.DockProject;
 using evnevia.ViewModels.Files;
 using System.Collections.Generic;
 using System;

@@ -1,6 +1,3 @@
-using evnevia.Views.Assignments;
-using evnevia.Views.Reports;
-using evnevia.Views.WireDrops;
 using System.Windows;
 
 namespace evnevia.Views

@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using evnevia.ViewModels;
-using evnevia.ViewModels.Constants;
 using evnevia.ViewModels.EquipmentList;
 using evnevia.ViewModels.Files;
 

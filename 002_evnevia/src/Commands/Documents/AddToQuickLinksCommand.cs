@@ -1,4 +1,3 @@
-using evnevia.Extensions;
 using evnevia.GUI;
 using evnevia.Models;
 using evnevia.SQLite;

@@ -93,7 +93,7 @@ namespace evnevia.Commands.Documents
             {
                 if (document.Path.EndsWith(".dwg"))
                 {
-                    List<GalririoItemViewModel> docDevices = _mainWindowViewModel.EquipmentListPageViewModel.GetDevices(document.Path, addOptions: true);
+                    List<GalririoItemViewModel> docDevices = _mainWindowViewModel.EquipmentListPageViewModel.GetDevices(document.Path, removeCopy: true);
 
                     foreach (GalririoItemViewModel aviItem in docDevices)
                     {

@@ -1,6 +1,5 @@
 using evnevia.Commands.Documents;
 using evnevia.Excel;
-using evnevia.Extensions;
 using evnevia.ViewModels;
 using evnevia.ViewModels.FloorPlans;
 using evnevia.ViewModels.Files;

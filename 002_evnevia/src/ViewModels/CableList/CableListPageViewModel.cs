@@ -10,6 +10,8 @@ using evnevia.Properties;
 
 namespace evnevia.ViewModels.CableList
 {
+    using Settings = evnevia.Properties.Settings;
+
     /// <summary>
     /// Cable list page; each column visibility flag is read from and written to user settings.
     /// </summary>

@@ -1,4 +1,3 @@
-using galririo_engine.Models.Detect;
 using galririo_engine.Models.FloorPlans;
 
 namespace evnevia.ViewModels.FloorPlans
