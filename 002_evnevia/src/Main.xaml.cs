@@ -178,6 +178,15 @@ namespace evnevia
             UpdateFrameDataContext(sender, e, _fpvm);
         }
 
+        /// <summary>
+        /// Runs at once on every change of selection in either tree, so a right-click selection
+        /// still carries the node's IsContext flag when the command sees it.
+        /// </summary>
+        private void TreeView_SelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
+        {
+            _mvm.DocumentChangedCommand.Execute(e.NewValue);
+        }
+
         private void Main_Closing(object sender, CancelEventArgs e)
         {
             _isOpened = false;

@@ -85,7 +85,7 @@ namespace evnevia.ViewModels
             set
             {
                 currentProjectAttributesFile = value;
-                OnPropertyChanged("PathToProjectAttributes");
+                OnPropertyChanged("CurrentProjectAttributesFile");
             }
         }
 

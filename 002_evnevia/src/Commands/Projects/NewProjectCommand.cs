@@ -43,8 +43,9 @@ namespace evnevia.Commands.Projects
                     galririoDb.EnsureSettingsTable();
 
                     _mainWindowViewModel.CurrentProject = Properties.Settings.Default.CurrentProject;
-                    // A new project starts with no documents; FilePath is not set here, so refresh
-                    // does nothing until the project is opened.
+                    // A new project starts with no documents. FilePath is set as opening does, so
+                    // refresh and the project attributes command work on the new file.
+                    _mainWindowViewModel.FilePath = sfd.FileName;
                     _mainWindowViewModel.Documents = new ObservableCollection<DocumentViewModel>();
                     Properties.Settings.Default.LastOpenProjectPath = sfd.FileName;
                     Properties.Settings.Default.Save();
