@@ -238,13 +238,13 @@ namespace galririo_engine.SqliteInteraction
         internal static string ReturnValue(string connection, string command, params SQLiteParameter[] parameters)
         {
             var result = string.Empty;
-            // The capture runs to the end of the string and includes the quotes and ";Version=3"
-            // that the callers build, so the file check sees that whole text.
-            var regex = @"Data Source=(.+)";
+            // The capture stops at the first ';', and the quotes that some callers put around the
+            // path are dropped, so the file check sees the path itself.
+            var regex = @"Data Source=([^;]+)";
             var match = Regex.Match(connection, regex);
             if (!match.Success)
                 return result;
-            var path = match.Groups[1].Value;
+            var path = match.Groups[1].Value.Trim('"');
             if (!File.Exists(path))
                 return result;
             using (var dbCon = new SQLiteConnection(connection))
