@@ -18,7 +18,7 @@ namespace evnevia.Commands.Projects
             MinimizeBox = false;
 
             var layout = new FlowLayoutPanel { FlowDirection = FlowDirection.TopDown, AutoSize = true, Padding = new Padding(10) };
-            layout.Controls.Add(new Label { Text = "Version " + latestVersion + " is available. Please contact us to update the software.", AutoSize = true });
+            layout.Controls.Add(new Label { Text = "A new version of the software is available: " + latestVersion, AutoSize = true });
             var okButton = new Button { Text = "OK", DialogResult = DialogResult.OK };
             layout.Controls.Add(okButton);
             Controls.Add(layout);
