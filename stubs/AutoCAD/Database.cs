@@ -55,6 +55,19 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return obj.ObjectId;
         }
 
+        /// <summary>Registers the object and lists it among its owner's handles; an abort takes both back.</summary>
+        internal ObjectId Register(DBObject obj, List<long> ownerHandles)
+        {
+            var id = Register(obj);
+            ownerHandles.Add(id.Handle);
+            TransactionManager.TopTransaction?.OnUndo(() => ownerHandles.Remove(id.Handle));
+            return id;
+        }
+
+        /// <summary>The ids of the handles, taken at the moment of the call.</summary>
+        internal IEnumerator<ObjectId> Ids(List<long> handles) =>
+            handles.Select(h => new ObjectId(this, h)).ToList().GetEnumerator();
+
         internal DBObject Lookup(long handle)
         {
             if (_objects.TryGetValue(handle, out var obj)) return obj;

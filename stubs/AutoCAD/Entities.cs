@@ -209,17 +209,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 Pending.Add(attribute);
                 return default;
             }
-            var id = _owner.Database.Register(attribute);
-            Handles.Add(id.Handle);
-            _owner.Database.TransactionManager.TopTransaction?.OnUndo(() => Handles.Remove(id.Handle));
-            return id;
+            return _owner.Database.Register(attribute, Handles);
         }
 
-        public IEnumerator<ObjectId> GetEnumerator()
-        {
-            var database = _owner.Database;
-            return Handles.ToList().Select(h => new ObjectId(database, h)).GetEnumerator();
-        }
+        public IEnumerator<ObjectId> GetEnumerator() => _owner.Database?.Ids(Handles) ?? Enumerable.Empty<ObjectId>().GetEnumerator();
 
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }

@@ -212,10 +212,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId Add(SymbolTableRecord record)
         {
             if (Has(record.Name)) throw new InvalidOperationException("eDuplicateRecordName: " + record.Name);
-            var id = Database.Register(record);
-            _records.Add(id.Handle);
-            Database.TransactionManager.TopTransaction?.OnUndo(() => _records.Remove(id.Handle));
-            return id;
+            return Database.Register(record, _records);
         }
 
         internal override void Save(XElement e)
@@ -247,18 +244,12 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public ObjectId AppendEntity(Entity entity)
         {
-            var id = Database.Register(entity);
-            _entities.Add(id.Handle);
-            Database.TransactionManager.TopTransaction?.OnUndo(() => _entities.Remove(id.Handle));
+            var id = Database.Register(entity, _entities);
             entity.OnAppended();
             return id;
         }
 
-        public IEnumerator<ObjectId> GetEnumerator()
-        {
-            var database = Database;
-            return _entities.ToList().Select(h => new ObjectId(database, h)).GetEnumerator();
-        }
+        public IEnumerator<ObjectId> GetEnumerator() => Database.Ids(_entities);
 
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 
