@@ -67,25 +67,17 @@ namespace evnevia.ViewModels
         }
 
         /// <summary>
-        /// Equality ignores Id, so two stored documents with the same fields compare equal.
+        /// Equality is the wrapped documents': it ignores Id, so two stored documents with the
+        /// same fields compare equal.
         /// </summary>
         public override bool Equals(object obj)
         {
-            if (obj is DocumentViewModel other)
-            {
-                return Name == other.Name
-                    && FilePath == other.FilePath
-                    && Type == other.Type
-                    && Group == other.Group;
-            }
-            return false;
+            return obj is DocumentViewModel other && _document.Equals(other._document);
         }
 
         public override int GetHashCode()
         {
-            // Group is left out of the hash; this is still consistent because equal objects also
-            // have equal Name, FilePath and Type.
-            return HashCode.Combine(Name, FilePath, Type);
+            return _document.GetHashCode();
         }
     }
 }
