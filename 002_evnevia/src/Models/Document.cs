@@ -31,8 +31,6 @@ namespace evnevia.Models
 
         public override int GetHashCode()
         {
-            // Group is left out of the hash; this is still consistent because equal objects also
-            // have equal Name, FilePath and Type.
             return HashCode.Combine(Name, FilePath, Type);
         }
     }

@@ -67,17 +67,25 @@ namespace evnevia.ViewModels
         }
 
         /// <summary>
-        /// Equality is the wrapped documents': it ignores Id, so two stored documents with the
-        /// same fields compare equal.
+        /// Equality ignores Id, so two stored documents with the same fields compare equal.
         /// </summary>
         public override bool Equals(object obj)
         {
-            return obj is DocumentViewModel other && _document.Equals(other._document);
+            if (obj is DocumentViewModel other)
+            {
+                return Name == other.Name
+                    && FilePath == other.FilePath
+                    && Type == other.Type
+                    && Group == other.Group;
+            }
+            return false;
         }
 
         public override int GetHashCode()
         {
-            return _document.GetHashCode();
+            // Group is left out of the hash; this is still consistent because equal objects also
+            // have equal Name, FilePath and Type.
+            return HashCode.Combine(Name, FilePath, Type);
         }
     }
 }

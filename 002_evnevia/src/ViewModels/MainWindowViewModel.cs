@@ -188,6 +188,7 @@ namespace evnevia.ViewModels
             // The collections and the timer are created here because UpdateDocuments,
             // PerformSearch and the SearchText setter use them without null checks.
             Documents = new ObservableCollection<DocumentViewModel>();
+            DocumentNodes = new ObservableCollection<DocumentNodeViewModel>();
             RenameDocumentFromProjectCommand = new RenameDocumentFromProjectCommand(this);
             DeleteDocumentFromProjectCommand = new DeleteDocumentFromProjectCommand(this);
             CreateExcelReportAllDocsCommand = new CreateExcelReportAllDocsCommand(this);

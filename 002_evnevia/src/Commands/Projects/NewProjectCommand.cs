@@ -43,10 +43,14 @@ namespace evnevia.Commands.Projects
                     galririoDb.EnsureSettingsTable();
 
                     _mainWindowViewModel.CurrentProject = Properties.Settings.Default.CurrentProject;
-                    // A new project starts with no documents. FilePath is set as opening does, so
-                    // refresh and the project attributes command work on the new file.
+                    // A new project starts with no documents, tree or root folders of the previous
+                    // one. FilePath is set as opening does, so refresh and the project attributes
+                    // command work on the new file.
                     _mainWindowViewModel.FilePath = sfd.FileName;
                     _mainWindowViewModel.Documents = new ObservableCollection<DocumentViewModel>();
+                    _mainWindowViewModel.DocumentNodes = new ObservableCollection<DocumentNodeViewModel>();
+                    _mainWindowViewModel.UpdateFolders();
+                    _mainWindowViewModel.CurrentProjectAttributesFile = galririoDb.GetSettingValue("ProjectAttributeFilePath");
                     Properties.Settings.Default.LastOpenProjectPath = sfd.FileName;
                     Properties.Settings.Default.Save();
                 }

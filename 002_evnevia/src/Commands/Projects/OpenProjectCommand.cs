@@ -74,6 +74,9 @@ namespace evnevia.Commands.Projects
                 }
                 catch 
                 {
+                    // The context made the refused file current; the window keeps its own project.
+                    Settings.Default.CurrentProject = _mainWindowViewModel.FilePath;
+                    Settings.Default.Save();
                     MessageBox.Show("Please, check that you try to load a correct project");
                 }
             }
