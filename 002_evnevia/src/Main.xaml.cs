@@ -487,10 +487,11 @@ namespace evnevia
                 if (hitTestResult == null) return;
 
                 var item = FindParent<TreeViewItem>(hitTestResult.VisualHit);
+                // Each press starts without a recorded node, so a press elsewhere drags nothing.
+                this._draggedItem = null;
                 if (item != null && item.DataContext is DocumentNodeViewModel _dnvm)
                 {
-                    // A drag start point is recorded only for nodes whose document has a Group;
-                    // other nodes leave the previous drag state untouched.
+                    // A drag start point is recorded only for nodes whose document has a Group.
                     if (_dnvm != null && _dnvm.DocumentViewModel.Group != null)
                     {
                         // The point is taken relative to the window (null), so later movement must
@@ -530,22 +531,70 @@ namespace evnevia
             }
         }
 
+        /// <summary>
+        /// A drag starts once the pointer, with the left button held, has moved past the system
+        /// drag distance from where the recorded document node was pressed.
+        /// </summary>
         private void TreeView_MouseMove(object sender, System.Windows.Input.MouseEventArgs e)
         {
-           
-            return;
+            if (e.LeftButton != MouseButtonState.Pressed || _draggedItem == null || _isDragging)
+                return;
+
+            // Measured relative to the window, as _dragStartPoint was taken.
+            System.Windows.Point position = e.GetPosition(null);
+            if (Math.Abs(position.X - _dragStartPoint.X) > SystemParameters.MinimumHorizontalDragDistance ||
+                Math.Abs(position.Y - _dragStartPoint.Y) > SystemParameters.MinimumVerticalDragDistance)
+            {
+                _isDragging = true;
+                DragDrop.DoDragDrop(_treeViewDragItem, _draggedItem, DragDropEffects.Move);
+                // DoDragDrop returns after the drop, so the recorded node is not dragged again.
+                _isDragging = false;
+                _draggedItem = null;
+            }
         }
 
 
 
         private void TreeView_DragEnter(object sender, DragEventArgs e)
         {
-
-            return;
+            e.Effects = DragDropEffects.Move;
         }
 
+        /// <summary>
+        /// The dragged document takes the group of the node it is dropped on: a group node's path
+        /// from the top of the tree, or a document node's own Group. The tree is then rebuilt from
+        /// the project file.
+        /// </summary>
         private void TreeView_Drop(object sender, DragEventArgs e)
         {
+            TreeViewItem targetItem = FindAncestor<TreeViewItem>(e.OriginalSource as DependencyObject);
+            DocumentNodeViewModel target = targetItem?.DataContext as DocumentNodeViewModel;
+            // Only a drag started in this tree is dropped, and never on its own node.
+            if (!_isDragging || target == null || target == _draggedItem)
+                return;
+
+            string group;
+            if (target.IsDocument)
+            {
+                group = target.DocumentViewModel.Group;
+            }
+            else
+            {
+                // Names from the top of the tree down to the target, as CreateTreeStructure
+                // splits them.
+                List<string> groupParts = new List<string>();
+                for (TreeViewItem item = targetItem; item != null; item = FindParent<TreeViewItem>(item))
+                {
+                    groupParts.Insert(0, (item.DataContext as DocumentNodeViewModel).Name);
+                }
+                group = string.Join("\\", groupParts);
+            }
+
+            using (GalririoApplicationContext context = new GalririoApplicationContext())
+            {
+                context.UpdateDocumentGroup(_draggedItem.Id, group);
+            }
+            _mvm.UpdateDocuments();
         }
 
         /// <summary>
