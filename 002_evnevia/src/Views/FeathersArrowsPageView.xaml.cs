@@ -78,6 +78,8 @@ namespace evnevia.Views
                     for (int i = 0; i < favm.SelectedDeviceFrom.Ins.Count(); i++)
                     {
                         SelectConnector sconn = new SelectConnector(ConnectorIsInUse(favm.SelectedDeviceFrom.Ins[i], favm.SelectedDeviceFrom, cablesProj));
+                        // All connectors of one device share a group, so checking one clears the others.
+                        sconn.SelectConnectorRBTN.GroupName = "DeviceFrom";
                         LeftConnectorsFrom.Children.Add(sconn);
                         Canvas.SetTop(sconn, i * _betweenLines);
                     }
@@ -86,6 +88,7 @@ namespace evnevia.Views
                     for (int j = 0; j < favm.SelectedDeviceFrom.Outs.Count(); j++)
                     {
                         SelectConnector sconn = new SelectConnector(ConnectorIsInUse(favm.SelectedDeviceFrom.Outs[j], favm.SelectedDeviceFrom, cablesProj));
+                        sconn.SelectConnectorRBTN.GroupName = "DeviceFrom";
                         RightConnectorsFrom.Children.Add(sconn);
                         Canvas.SetTop(sconn, j * _betweenLines);
                     }
@@ -119,6 +122,7 @@ namespace evnevia.Views
                     for (int i = 0; i < favm.SelectedDeviceTo.Ins.Count(); i++)
                     {
                         SelectConnector sconn = new SelectConnector(ConnectorIsInUse(favm.SelectedDeviceTo.Ins[i], favm.SelectedDeviceTo, cablesProj));
+                        sconn.SelectConnectorRBTN.GroupName = "DeviceTo";
                         LeftConnectorsTo.Children.Add(sconn);
                         Canvas.SetTop(sconn, i * _betweenLines);
                     }
@@ -127,6 +131,7 @@ namespace evnevia.Views
                     for (int j = 0; j < favm.SelectedDeviceTo.Outs.Count(); j++)
                     {
                         SelectConnector sconn = new SelectConnector(ConnectorIsInUse(favm.SelectedDeviceTo.Outs[j], favm.SelectedDeviceTo, cablesProj));
+                        sconn.SelectConnectorRBTN.GroupName = "DeviceTo";
                         RightConnectorsTo.Children.Add(sconn);
                         Canvas.SetTop(sconn, j * _betweenLines);
                     }
