@@ -469,6 +469,8 @@ namespace evnevia
 
         private void TreeView_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
+            // Each press starts without a recorded node, so a press that records none drags nothing.
+            this._draggedItem = null;
             try
             {
                 // This is the first left press after a right-click that opened the document menu.
@@ -487,8 +489,6 @@ namespace evnevia
                 if (hitTestResult == null) return;
 
                 var item = FindParent<TreeViewItem>(hitTestResult.VisualHit);
-                // Each press starts without a recorded node, so a press elsewhere drags nothing.
-                this._draggedItem = null;
                 if (item != null && item.DataContext is DocumentNodeViewModel _dnvm)
                 {
                     // A drag start point is recorded only for nodes whose document has a Group.
