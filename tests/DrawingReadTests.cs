@@ -66,6 +66,24 @@ namespace GalririoProjectManager.Tests
         }
 
         [Fact]
+        public void MirroredBlockKeepsItsConnectorStubs()
+        {
+            var folder = Drawing.TempFolder();
+            string path;
+            using (var drawing = new Drawing())
+            {
+                var reference = drawing.Insert(drawing.DeviceBlock("DEV"), 0, 0, DeviceAttributes("SW-01"));
+                reference.ScaleFactors = new Autodesk.AutoCAD.Geometry.Scale3d(-2, 2, 2);
+                path = drawing.Save(folder, "mirrored.dwg");
+            }
+
+            var device = (Device)GetInfo.GetItems(path).Single(x => x.Type == "Device");
+
+            Assert.Equal((-32.0, 20.0), (device.Ins.Single().X, device.Ins.Single().Y));
+            Assert.Equal((12.0, 0.0), (device.Outs.Single().X, device.Outs.Single().Y));
+        }
+
+        [Fact]
         public void BlocksThatMatchNoKindOrLackAnAttributeAreLeftOutAndRepeatedSysnamesOnlyWithoutDuplicates()
         {
             var folder = Drawing.TempFolder();

@@ -87,5 +87,16 @@ namespace GalririoProjectManager.Tests
                     ("Width", "440", true), ("Height", "44", true), ("Depth", "300", true) },
                 properties.Select(x => (x.Key, x.Value, x is Parameter)));
         }
+
+        [Fact]
+        public void DeviceWithoutManufacturerGetsNoLibraryConnectors()
+        {
+            var device = new Device { Model = "X 200" };
+
+            device.GetIns();
+            device.GetOuts();
+
+            Assert.Empty(device.DatabaseIns.Concat(device.DatabaseOuts));
+        }
     }
 }

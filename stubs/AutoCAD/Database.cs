@@ -22,6 +22,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private readonly Dictionary<long, DBObject> _objects = new Dictionary<long, DBObject>();
         private long _nextHandle = 1;
         private long _blockTable, _regAppTable;
+        private FileStream _input;
 
         /// <summary>With buildDefaultDrawing set, the database gets a block table with model space and a RegApp table.</summary>
         public Database(bool buildDefaultDrawing, bool noDocument)
@@ -79,12 +80,15 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return _regAppTable != 0 && ((RegAppTable)Lookup(_regAppTable)).Has(appName);
         }
 
-        /// <summary>Reads a drawing written by SaveAs; throws when the file is missing, locked or not such a drawing.</summary>
+        /// <summary>
+        /// Reads a drawing written by SaveAs; throws when the file is missing, locked or not such a drawing.
+        /// As in the CAD system, the file stays open with the given share until CloseInput(true) or Dispose.
+        /// </summary>
         public void ReadDwgFile(string fileName, FileShare share, bool allowCPConversion, string password)
         {
-            XDocument doc;
-            using (var stream = new FileStream(fileName, FileMode.Open, FileAccess.Read, share))
-                doc = XDocument.Load(stream);
+            _input?.Dispose();
+            _input = new FileStream(fileName, FileMode.Open, FileAccess.Read, share);
+            var doc = XDocument.Load(_input);
             var root = doc.Root;
             if (root == null || root.Name != "Drawing") throw new InvalidDataException("eBadDwgHeader: " + fileName);
             _objects.Clear();
@@ -130,11 +134,14 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public void CloseInput(bool closeFile)
         {
-            // The file is read whole by ReadDwgFile and no handle is kept open.
+            if (!closeFile) return;
+            _input?.Dispose();
+            _input = null;
         }
 
         public void Dispose()
         {
+            CloseInput(true);
         }
     }
 

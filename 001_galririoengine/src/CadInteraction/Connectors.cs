@@ -30,8 +30,9 @@ namespace galririo_engine.CadInteraction {
             br.Explode(dco);
             var scale = br.ScaleFactors;
             // A connector stub is 6 drawing units long before scaling, so with an X scale of 2
-            // only lines of length 12 count. Lengths are compared after rounding to two decimals.
-            var correctLength = 6 * scale.X;
+            // (or -2, mirrored) only lines of length 12 count. Lengths are compared after rounding
+            // to two decimals.
+            var correctLength = 6 * Math.Abs(scale.X);
 
             foreach (Entity ent in dco) {
                 if (ent is Line) {
@@ -50,6 +51,8 @@ namespace galririo_engine.CadInteraction {
                     }
                 }
             }
+            foreach (DBObject obj in dco)
+                obj.Dispose();
         }
     }
 }

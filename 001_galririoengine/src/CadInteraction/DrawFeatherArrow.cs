@@ -45,6 +45,7 @@ namespace galririo_engine.CadInteraction
         /// <returns></returns>
         public static bool DrawArrow(Device deviceFrom, Device deviceTo, Connector ciIN, Connector ciOUT, string sideFrom, string sideTo, string cableNumber)
         {
+            var saved = true;
             // Builds a drawing database without a default drawing and without tying it to an open
             // document, so the file can be read and written in memory without being shown in the
             // editor.
@@ -54,18 +55,24 @@ namespace galririo_engine.CadInteraction
                 try
                 {
                     dbOut.ReadDwgFile(deviceFrom.DWG, FileShare.ReadWrite, false, "");
+                    dbOut.CloseInput(true);
                 }
                 catch (Exception ex)
                 {
+                    MessageBox.Show("Could not read the source file");
+                    return false;
                 }
                 using (var dbIn = new Database(false, true))
                 {
                     try
                     {
                         dbIn.ReadDwgFile(deviceTo.DWG, FileShare.ReadWrite, false, "");
+                        dbIn.CloseInput(true);
                     }
                     catch (Exception ex)
                     {
+                        MessageBox.Show("Could not read the destination file");
+                        return false;
                     }
 
                     // The lock test runs only after both reads. It opens each path with
@@ -195,9 +202,10 @@ namespace galririo_engine.CadInteraction
                         }
                         catch (Exception ex)
                         {
-                            // A failed save is shown as a message only. The source save below is
-                            // still attempted, and the method still returns true.
+                            // A failed save is shown as a message. The source save below is still
+                            // attempted, and the method returns false.
                             MessageBox.Show("Destination file was opened in the editor.");
+                            saved = false;
                         }
                     }
                     try
@@ -208,41 +216,45 @@ namespace galririo_engine.CadInteraction
                     catch (Exception ex)
                     {
                         MessageBox.Show("Source file was opened in the editor.");
+                        saved = false;
                     }
 
                 }
-            return true;
+            return saved;
         }
 
         /// <summary>
         /// Same flow as DrawArrow, but each end gets a feather-shaped tag that also carries the far
-        /// device's system name and connector description. This version shows a message when either
-        /// file cannot be read and then continues.
+        /// device's system name and connector description.
         /// </summary>
         public static bool DrawFeather(Device deviceFrom, Device deviceTo, Connector ciIN, Connector ciOUT, string sideFrom, string sideTo, string cableNumber)
         {
+            var saved = true;
             using (var dbOut = new Database(false, true))
             {
                 // Attempt to open the AutoCAD drawing file
                 try
                 {
                     dbOut.ReadDwgFile(deviceFrom.DWG, FileShare.ReadWrite, false, "");
+                    dbOut.CloseInput(true);
                 }
                 catch (Exception ex)
                 {
-                    // A read failure is reported without stopping. The lock check that follows
-                    // still decides whether drawing goes ahead.
+                    // A read failure is reported and nothing is drawn.
                     MessageBox.Show("Could not read the source file");
+                    return false;
                 }
                 using (var dbIn = new Database(false, true))
                 {
                     try
                     {
                         dbIn.ReadDwgFile(deviceTo.DWG, FileShare.ReadWrite, false, "");
+                        dbIn.CloseInput(true);
                     }
                     catch (Exception ex)
                     {
                         MessageBox.Show("Could not read the destination file");
+                        return false;
                     }
 
                     if (IsFileLocked(deviceFrom.DWG) || IsFileLocked(deviceTo.DWG))
@@ -347,6 +359,7 @@ namespace galririo_engine.CadInteraction
                     catch (Exception ex)
                     {
                         MessageBox.Show("Destination file was opened in the editor.");
+                        saved = false;
                     }
                 }
                 try
@@ -356,9 +369,10 @@ namespace galririo_engine.CadInteraction
                 catch (Exception ex)
                 {
                     MessageBox.Show("Source file was opened in the editor.");
+                    saved = false;
                 }
 
-                return true;
+                return saved;
             }
         }
 
@@ -368,26 +382,31 @@ namespace galririo_engine.CadInteraction
         /// </summary>
         public static bool DrawRectangle(Device deviceFrom, Device deviceTo, Connector ciIN, Connector ciOUT, string sideFrom, string sideTo, string cableNumber)
         {
+            var saved = true;
             using (var dbOut = new Database(false, true))
             {
                 // Attempt to open the AutoCAD drawing file
                 try
                 {
                     dbOut.ReadDwgFile(deviceFrom.DWG, FileShare.ReadWrite, false, "");
+                    dbOut.CloseInput(true);
                 }
                 catch (Exception ex)
                 {
                     MessageBox.Show("Could not read the source file");
+                    return false;
                 }
                 using (var dbIn = new Database(false, true))
                 {
                     try
                     {
                         dbIn.ReadDwgFile(deviceTo.DWG, FileShare.ReadWrite, false, "");
+                        dbIn.CloseInput(true);
                     }
                     catch (Exception ex)
                     {
                         MessageBox.Show("Could not read the destination file");
+                        return false;
                     }
 
                     if (IsFileLocked(deviceFrom.DWG) || IsFileLocked(deviceTo.DWG))
@@ -487,6 +506,7 @@ namespace galririo_engine.CadInteraction
                     catch (Exception ex)
                     {
                         MessageBox.Show("Destination file was opened in the editor.");
+                        saved = false;
                     }
                 }
                 try
@@ -496,9 +516,10 @@ namespace galririo_engine.CadInteraction
                 catch (Exception ex)
                 {
                     MessageBox.Show("Source file was opened in the editor.");
+                    saved = false;
                 }
 
-                return true;
+                return saved;
             }
         }
 
@@ -509,26 +530,31 @@ namespace galririo_engine.CadInteraction
         /// </summary>
         public static bool DrawRoundedRectangle(Device deviceFrom, Device deviceTo, Connector ciIN, Connector ciOUT, string sideFrom, string sideTo, string cableNumber)
         {
+            var saved = true;
             using (var dbOut = new Database(false, true))
             {
                 // Attempt to open the AutoCAD drawing file
                 try
                 {
                     dbOut.ReadDwgFile(deviceFrom.DWG, FileShare.ReadWrite, false, "");
+                    dbOut.CloseInput(true);
                 }
                 catch (Exception ex)
                 {
                     MessageBox.Show("Could not read the source file");
+                    return false;
                 }
                 using (var dbIn = new Database(false, true))
                 {
                     try
                     {
                         dbIn.ReadDwgFile(deviceTo.DWG, FileShare.ReadWrite, false, "");
+                        dbIn.CloseInput(true);
                     }
                     catch (Exception ex)
                     {
                         MessageBox.Show("Could not read the destination file");
+                        return false;
                     }
 
                     if (IsFileLocked(deviceFrom.DWG) || IsFileLocked(deviceTo.DWG))
@@ -582,6 +608,7 @@ namespace galririo_engine.CadInteraction
                     catch (Exception ex)
                     {
                         MessageBox.Show("Destination file was opened in the editor.");
+                        saved = false;
                     }
                 }
                 try
@@ -591,9 +618,10 @@ namespace galririo_engine.CadInteraction
                 catch (Exception ex)
                 {
                     MessageBox.Show("Source file was opened in the editor.");
+                    saved = false;
                 }
 
-                return true;
+                return saved;
             }
         }
 
@@ -603,26 +631,31 @@ namespace galririo_engine.CadInteraction
         /// </summary>
         public static bool DrawHexagon(Device deviceFrom, Device deviceTo, Connector ciIN, Connector ciOUT, string sideFrom, string sideTo, string cableNumber)
         {
+            var saved = true;
             using (var dbOut = new Database(false, true))
             {
                 // Attempt to open the AutoCAD drawing file
                 try
                 {
                     dbOut.ReadDwgFile(deviceFrom.DWG, FileShare.ReadWrite, false, "");
+                    dbOut.CloseInput(true);
                 }
                 catch (Exception ex)
                 {
                     MessageBox.Show("Could not read the source file");
+                    return false;
                 }
                 using (var dbIn = new Database(false, true))
                 {
                     try
                     {
                         dbIn.ReadDwgFile(deviceTo.DWG, FileShare.ReadWrite, false, "");
+                        dbIn.CloseInput(true);
                     }
                     catch (Exception ex)
                     {
                         MessageBox.Show("Could not read the destination file");
+                        return false;
                     }
 
                     if (IsFileLocked(deviceFrom.DWG) || IsFileLocked(deviceTo.DWG))
@@ -723,6 +756,7 @@ namespace galririo_engine.CadInteraction
                     catch (Exception ex)
                     {
                         MessageBox.Show("Destination file was opened in the editor.");
+                        saved = false;
                     }
                 }
                 try
@@ -732,9 +766,10 @@ namespace galririo_engine.CadInteraction
                 catch (Exception ex)
                 {
                     MessageBox.Show("Source file was opened in the editor.");
+                    saved = false;
                 }
 
-                return true;
+                return saved;
             }
         }
 

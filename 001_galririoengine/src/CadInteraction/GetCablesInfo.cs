@@ -43,7 +43,7 @@ namespace galririo_engine.CadInteraction
                     string newpath = tempPath + @"\" + file;
 
                     System.IO.File.Copy(filePath, newpath, true);
-                    // The temporary copy made here stays in the Temp folder after the read.
+                    file = newpath;
                     database.ReadDwgFile(newpath, System.IO.FileShare.Read, true, "");
                     readSuccess = true;
                 }
@@ -185,6 +185,10 @@ namespace galririo_engine.CadInteraction
                 }
 
             }
+
+            // Only the temporary copy is deleted, never the source drawing.
+            if (readSuccess)
+                System.IO.File.Delete(file);
 
             return connections.OrderBy(x => x.CableNumber).ToList();
 

@@ -154,9 +154,9 @@ namespace galririo_engine.CadInteraction
             if (rb != null)
             {
                 TypedValue[] tv = rb.AsArray();
-                // The app name entry is counted in Length. For example, 7 entries give 7/3 = 2
-                // triples, read from indexes 1 to 6. A partial trailing triple is ignored.
-                int numberCycle = tv.Length / 3;
+                // The app name entry is not counted. For example, 7 or 9 entries give 2 triples,
+                // read from indexes 1 to 6. A partial trailing triple is ignored.
+                int numberCycle = (tv.Length - 1) / 3;
                 int count = 1;
                 for (int i = 0; i < numberCycle; i++)
                 {

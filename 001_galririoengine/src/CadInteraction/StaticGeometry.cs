@@ -49,6 +49,8 @@ namespace galririo_engine.CadInteraction
             conn.Quantity = 1;
             conn.X = circlePoint.X;
             conn.Y = circlePoint.Y;
+            foreach (DBObject obj in explode)
+                obj.Dispose();
 
             return conn;
         }

@@ -159,7 +159,7 @@ namespace galririo_engine.SqliteInteraction
                     {
                         dbCmd.CommandText = command;
                         dbCmd.CommandType = CommandType.Text;
-                        var reader = dbCmd.ExecuteReader();
+                        using (var reader = dbCmd.ExecuteReader())
                         while (reader.Read())
                         {
                             list.Add(Convert.ToString(reader[whatToParse]));
@@ -197,7 +197,7 @@ namespace galririo_engine.SqliteInteraction
                         dbCmd.CommandText = command;
                         dbCmd.CommandType = CommandType.Text;
                         dbCmd.Parameters.AddRange(parameters);
-                        var reader = dbCmd.ExecuteReader();
+                        using (var reader = dbCmd.ExecuteReader())
                         while (reader.Read())
                         {
                             var parameter = new Parameter();

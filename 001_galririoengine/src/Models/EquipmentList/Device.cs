@@ -54,7 +54,7 @@ namespace galririo_engine.Models.EquipmentList
         public void GetIns()
         {
             var path = @"C:\Users\Public\SharedLibrary";
-            var connection = "Data Source=\"" + Path.Combine(path, Manufacturer) + ".xml\";Version=3";
+            var connection = "Data Source=\"" + Path.Combine(path, Manufacturer ?? string.Empty) + ".xml\";Version=3";
             // Unlike SqliteMethods this query matches exactly, not upper-cased, so case
             // differences in Manufacturer or Model give no match.
             var command = "select INs from Full_Table where Manufacturer=@manufacturer and Model=@model";
@@ -80,7 +80,7 @@ namespace galririo_engine.Models.EquipmentList
         public void GetOuts()
         {
             var path = @"C:\Users\Public\SharedLibrary";
-            var connection = "Data Source=\"" + Path.Combine(path, Manufacturer) + ".xml\";Version=3";
+            var connection = "Data Source=\"" + Path.Combine(path, Manufacturer ?? string.Empty) + ".xml\";Version=3";
             var command = "select OUTs from Full_Table where Manufacturer=@manufacturer and Model=@model";
             var result = string.Empty;
             try

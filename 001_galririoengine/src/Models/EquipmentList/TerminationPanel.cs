@@ -32,9 +32,9 @@ namespace galririo_engine.Models.EquipmentList
             List<Parameter> parameters = new List<Parameter>();
             try
             {
-                List<string> _parametersInDataBase = SqliteMethods.ReturnList("Data Source=C:\\Users\\Public\\SharedLibrary\\Parameters.sqlite3", "SELECT * FROM Parameters", "parameter");
                 if (File.Exists("C:\\Users\\Public\\SharedLibrary\\Parameters.sqlite3"))
                 {
+                    List<string> _parametersInDataBase = SqliteMethods.ReturnList("Data Source=C:\\Users\\Public\\SharedLibrary\\Parameters.sqlite3", "SELECT * FROM Parameters", "parameter");
                     // Doubling single quotes keeps names such as O'Brien inside the quoted SQL
                     // literal.
                     string manufacturer = this.Manufacturer?.Replace("'", "''");
