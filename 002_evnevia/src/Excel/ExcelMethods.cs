@@ -248,14 +248,14 @@ namespace evnevia.Excel
                             if (item.CableLength != null) tempProps = item.CableLength.Split(',').ToList();
                             var tempVal = 0d;
 
-                            // A name with no matching route, or a Length that does not parse,
-                            // throws inside the try and is skipped. For "A,B" with lengths 10 and
-                            // 2.5 plus an unknown "C", the sum is 12.5.
+                            // Spaces around a name are ignored. A name with no matching route, or a
+                            // Length that does not parse, throws inside the try and is skipped.
+                            // For "A, B" with lengths 10 and 2.5 plus an unknown "C", the sum is 12.5.
                             foreach (var trace in tempProps)
                                 try
                                 {
                                     tempVal = tempVal +
-                                              Convert.ToDouble(routes.Where(x => x.Model == trace).First().Length);
+                                              Convert.ToDouble(routes.Where(x => x.Model == trace.Trim()).First().Length);
                                 }
                                 catch (Exception)
                                 {
@@ -371,13 +371,13 @@ namespace evnevia.Excel
                         foreach (var forEquipmentListItem in list)
                         {
                             sl.SetCellValue(index, 1, forEquipmentListItem.Model);
-                            sl.SetCellStyle(1, 1, commonStyle);
-                            // Convert.ToInt64 throws on text that is not an integer, including a
-                            // decimal length, and the outer catch then aborts the whole export.
-                            sl.SetCellValue(index, 2, Convert.ToInt64(forEquipmentListItem.Length));
-                            sl.SetCellStyle(1, 2, commonStyle);
+                            sl.SetCellStyle(index, 1, commonStyle);
+                            // Convert.ToDouble takes a decimal length too; text that is not a
+                            // number throws, and the outer catch then aborts the whole export.
+                            sl.SetCellValue(index, 2, Convert.ToDouble(forEquipmentListItem.Length));
+                            sl.SetCellStyle(index, 2, commonStyle);
                             sl.SetCellValue(index, 3, forEquipmentListItem.DWG);
-                            sl.SetCellStyle(1, 3, commonStyle);
+                            sl.SetCellStyle(index, 3, commonStyle);
                             index++;
 
                             // Every selected XML file is searched, so a conduit model listed in
@@ -397,9 +397,9 @@ namespace evnevia.Excel
                                                 Convert.ToDouble(periodicComponentClass.Period) *
                                                 Convert.ToDouble(periodicComponentClass.Quantity));
                                         sl.SetCellValue(index, 1, periodicComponentClass.Model);
-                                        sl.SetCellStyle(1, 1, commonStyle);
+                                        sl.SetCellStyle(index, 1, commonStyle);
                                         sl.SetCellValue(index, 2, totalQty);
-                                        sl.SetCellStyle(1, 2, commonStyle);
+                                        sl.SetCellStyle(index, 2, commonStyle);
                                         index++;
                                     }
                                 }
@@ -409,18 +409,18 @@ namespace evnevia.Excel
                         foreach (var item in components)
                         {
                             sl.SetCellValue(index, 1, item.Model);
-                            sl.SetCellStyle(1, 1, commonStyle);
+                            sl.SetCellStyle(index, 1, commonStyle);
                             sl.SetCellValue(index, 2, item.Quantity);
-                            sl.SetCellStyle(1, 2, commonStyle);
+                            sl.SetCellStyle(index, 2, commonStyle);
                             sl.SetCellValue(index, 3, item.DWG);
-                            sl.SetCellStyle(1, 3, commonStyle);
+                            sl.SetCellStyle(index, 3, commonStyle);
                             index++;
                         }
 
-                        // Puts the border on every written row after the fact, since the styling
-                        // calls inside the loops only style row 1. The loop starts at 0 and stops
-                        // at index − 1, the last written row.
-                        for (var i = 0; i < index; i++)
+                        // Puts the border on every written row once more after the fact. The loop
+                        // starts at 2, below the header, and stops at index − 1, the last written
+                        // row.
+                        for (var i = 2; i < index; i++)
                         {
                             sl.SetCellStyle(i, 1, commonStyle);
                             sl.SetCellStyle(i, 2, commonStyle);
@@ -459,11 +459,11 @@ namespace evnevia.Excel
                         foreach (var item in tempList)
                         {
                             sl.SetCellValue(index, 1, item.Model);
-                            sl.SetCellStyle(1, 1, commonStyle);
-                            // The summed length is written as a string and read back here. A
-                            // fractional total makes Convert.ToInt64 throw.
-                            sl.SetCellValue(index, 2, Convert.ToInt64(item.Length));
-                            sl.SetCellStyle(1, 2, commonStyle);
+                            sl.SetCellStyle(index, 1, commonStyle);
+                            // The summed length is written as a string and read back here, a
+                            // fractional total included.
+                            sl.SetCellValue(index, 2, Convert.ToDouble(item.Length));
+                            sl.SetCellStyle(index, 2, commonStyle);
                             index++;
 
                             foreach (var path1 in tempPaths)
@@ -478,9 +478,9 @@ namespace evnevia.Excel
                                                          Convert.ToDouble(periodicComponentClass.Period) *
                                                          Convert.ToDouble(periodicComponentClass.Quantity));
                                         sl.SetCellValue(index, 1, periodicComponentClass.Model);
-                                        sl.SetCellStyle(1, 1, commonStyle);
+                                        sl.SetCellStyle(index, 1, commonStyle);
                                         sl.SetCellValue(index, 2, totalQty);
-                                        sl.SetCellStyle(1, 2, commonStyle);
+                                        sl.SetCellStyle(index, 2, commonStyle);
                                         index++;
                                     }
                                 }
@@ -501,13 +501,13 @@ namespace evnevia.Excel
                         foreach (var item in totals)
                         {
                             sl.SetCellValue(index, 1, item.Key);
-                            sl.SetCellStyle(1, 1, commonStyle);
+                            sl.SetCellStyle(index, 1, commonStyle);
                             sl.SetCellValue(index, 2, item.Total);
-                            sl.SetCellStyle(1, 2, commonStyle);
+                            sl.SetCellStyle(index, 2, commonStyle);
                             index++;
                         }
 
-                        for (var i = 0; i < index; i++)
+                        for (var i = 2; i < index; i++)
                         {
                             sl.SetCellStyle(i, 1, commonStyle);
                             sl.SetCellStyle(i, 2, commonStyle);

@@ -307,9 +307,9 @@ namespace evnevia.Views
                     MessageBox.Show("Done");
                 }
             }
-            catch
+            catch (Exception ex)
             {
-
+                MessageBox.Show(ex.Message);
             }
         }
 
@@ -447,7 +447,7 @@ namespace evnevia.Views
                     MessageBox.Show("Done");
                 }
             }
-            catch { }
+            catch (Exception ex) { MessageBox.Show(ex.Message); }
         }
 
         /// <summary>
@@ -592,7 +592,7 @@ namespace evnevia.Views
                     MessageBox.Show("Done");
                 }
             }
-            catch { }
+            catch (Exception ex) { MessageBox.Show(ex.Message); }
         }
 
         /// <summary>
@@ -722,12 +722,12 @@ namespace evnevia.Views
                 };
 
                 // draw the rounded rectangle
-                DrawFeatherArrow.DrawRoundedRectangle(devFrom, devTo, secondCon, firstCon, In1, In2, CableNumber.Text);
-                MessageBox.Show("Done");
+                if (DrawFeatherArrow.DrawRoundedRectangle(devFrom, devTo, secondCon, firstCon, In1, In2, CableNumber.Text))
+                    MessageBox.Show("Done");
             }
-            catch
+            catch (Exception ex)
             {
-
+                MessageBox.Show(ex.Message);
             }
         }
 
@@ -865,7 +865,7 @@ namespace evnevia.Views
                     MessageBox.Show("Done");
                 }
             }
-            catch { }
+            catch (Exception ex) { MessageBox.Show(ex.Message); }
         }
 
         /// <summary>

@@ -50,9 +50,9 @@ namespace evnevia.Commands.Clashes
 
             foreach (var dwg in listDwgFiles)
             {
-                // The match is case-sensitive, so a file ending in ".DWG" is skipped here even if
-                // the folder search returned it.
-                if (dwg.EndsWith(".dwg"))
+                // The match ignores case, as the folder search does, so a file ending in ".DWG"
+                // is read too.
+                if (dwg.EndsWith(".dwg", StringComparison.OrdinalIgnoreCase))
                 {
                     List<ConnectionViewModel> dwgCables = _mvm.CableListPageViewModel.GetCables(dwg);
 
@@ -64,7 +64,7 @@ namespace evnevia.Commands.Clashes
 
             foreach (var dwg in listDwgFiles)
             {
-                if (dwg.EndsWith(".dwg"))
+                if (dwg.EndsWith(".dwg", StringComparison.OrdinalIgnoreCase))
                 {
 
                     // Devices are read with duplicates kept on purpose, since the device checks
@@ -113,9 +113,9 @@ namespace evnevia.Commands.Clashes
 
                 if (conn1.Count > 1 || conn2.Count > 1)
                 {
-                    // Only the input-side group is listed, so a clash found on the output side
-                    // alone lists just the cable itself.
-                    duplicatedCables.Add(string.Join(", ", conn1.ToList().Select(x => x.CableNumber))??"");
+                    // The input-side group is listed, or the output-side group when only that
+                    // side is shared.
+                    duplicatedCables.Add(string.Join(", ", (conn1.Count > 1 ? conn1 : conn2).Select(x => x.CableNumber))??"");
                 }
 
             }
@@ -147,9 +147,8 @@ namespace evnevia.Commands.Clashes
                 {
                     var options = item.ToList().Select(x => (x.HardOptions.Count + x.SoftOptions.Count)).ToList(); // create a list of number of options
 
-                    // Reports only when every count is different; two of three places with equal
-                    // counts, e.g. 2, 2, 3, give no clash.
-                    if (options.Count == options.Distinct().Count()) // there is no duplication in a number of hard and soft options
+                    // Reports when any two counts differ, e.g. 2, 2, 3.
+                    if (options.Distinct().Count() > 1) // the number of hard and soft options differs
                     {
                         _clashesPageViewModel.Clashes.Add(new ClashViewModel()
                         {
@@ -171,10 +170,10 @@ namespace evnevia.Commands.Clashes
                     List<string> manufacturer = item.Select(x => x.Manufacturer).ToList(); //  create a list of manifacturer
                     List<string> model = item.Select(x => x.Model).ToList(); // create a list of models
 
-                    // Both lists must be fully distinct, so a device sharing a manufacturer across
-                    // places, e.g. the same maker with two models, is not reported.
-                    if (manufacturer.Count == manufacturer.Distinct().Count() &&
-                        model.Count == model.Distinct().Count())
+                    // Reports when any two places differ in manufacturer or in model, e.g. the
+                    // same maker with two models.
+                    if (manufacturer.Distinct().Count() > 1 ||
+                        model.Distinct().Count() > 1)
                     {
                         _clashesPageViewModel.Clashes.Add(new ClashViewModel()
                         {

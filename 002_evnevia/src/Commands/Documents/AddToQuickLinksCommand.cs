@@ -155,7 +155,7 @@ namespace evnevia.Commands.Documents
                     {
                         e.Entries = GetFolderContent(e.Path, e.RequestedEntryType, e.SelectedFilter);
                     }
-                    catch (FileNotFoundException)
+                    catch (DirectoryNotFoundException)
                     {
                         dialog.CurrentPath = System.IO.Path.GetDirectoryName(e.Path);
                     }
@@ -222,8 +222,8 @@ namespace evnevia.Commands.Documents
             }
 
             // Each pattern is enumerated on its own, and Distinct drops files that match more than
-            // one, such as "*.dwg;*.DWG".
-            return extensions.SelectMany(e => Directory.EnumerateFiles(path, e)).Distinct();
+            // one, such as "*.dwg;*.DWG". ToList reads the folder here, inside the caller's try.
+            return extensions.SelectMany(e => Directory.EnumerateFiles(path, e)).Distinct().ToList();
         }
 
         private Entry ToEntry(string path)

@@ -95,8 +95,9 @@ namespace evnevia.Commands.Documents
 
             foreach (DocumentNodeViewModel document in documents)
             {
-                // Only .dwg paths are read; any other file passed in adds nothing to the list.
-                if (document.Path.EndsWith(".dwg"))
+                // Only .dwg paths, in any case, are read; any other file passed in adds nothing to
+                // the list.
+                if (document.Path.EndsWith(".dwg", StringComparison.OrdinalIgnoreCase))
                 {
                     List<ConnectionViewModel> docCables = _mainWindowViewModel.CableListPageViewModel.GetCables(document.Path);
 
@@ -144,9 +145,9 @@ namespace evnevia.Commands.Documents
                 if (!string.IsNullOrEmpty(filePath))
                     MessageBox.Show("Success");
             }
-            catch
+            catch (Exception ex)
             {
-
+                MessageBox.Show(ex.Message);
             }
             finally { Mouse.OverrideCursor = null; }
         }

@@ -119,9 +119,11 @@ namespace evnevia.Commands.Documents
                                 {
                                     GalririoItemViewModel tempItem = devices.Where(x => x.Type == aviItem.Type && x.Model == aviItem.Model && x.Description == aviItem.Description).First();
                                     // Quantities are strings and are summed as 64-bit integers;
-                                    // for example "3" and "2" give "5". A non-numeric quantity
-                                    // throws and ends the loop.
-                                    tempItem.Quantity = (Convert.ToInt64(aviItem.Quantity) + Convert.ToInt64(tempItem.Quantity)).ToString();
+                                    // for example "3" and "2" give "5". An empty or non-numeric
+                                    // quantity counts as 0.
+                                    long.TryParse(aviItem.Quantity, out var quantity);
+                                    long.TryParse(tempItem.Quantity, out var tempQuantity);
+                                    tempItem.Quantity = (quantity + tempQuantity).ToString();
                                     continue;
                                 }
                                 else
@@ -195,9 +197,9 @@ namespace evnevia.Commands.Documents
                 if (!string.IsNullOrEmpty(filePath))
                     MessageBox.Show("Success");
             }
-            catch
+            catch (Exception ex)
             {
-
+                MessageBox.Show(ex.Message);
             }
             finally { Mouse.OverrideCursor = null; }
         }

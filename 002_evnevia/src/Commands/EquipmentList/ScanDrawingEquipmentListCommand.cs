@@ -20,7 +20,7 @@ namespace evnevia.Commands.EquipmentList
                 Mouse.OverrideCursor = Cursors.Wait;
                 _equipmentListPageViewModel.UpdateDevices();
             }
-            catch { } finally { Mouse.OverrideCursor = null; }
+            catch (System.Exception ex) { System.Windows.MessageBox.Show(ex.Message); } finally { Mouse.OverrideCursor = null; }
 
 
         }

@@ -24,6 +24,7 @@ namespace evnevia.Commands.FloorPlans
         public CreateConduitListAllDocsCommand(FloorPlansPageViewModel floorPlansPageViewModel)
         {
             _floorPlansPageViewModel = floorPlansPageViewModel;
+            _mainWindowViewModel = floorPlansPageViewModel._mvm;
         }
 
         public CreateConduitListAllDocsCommand(MainWindowViewModel mainWindowViewModel)
@@ -44,8 +45,7 @@ namespace evnevia.Commands.FloorPlans
                 }
                 else
                 {
-                    // Only the MainWindowViewModel constructor sets this field, so a command built
-                    // from the floor plans page reaches here with it null.
+                    // A command built from the floor plans page takes the page's main window.
                     vms = _mainWindowViewModel.GetDocumentNodes(tempDocumentNode);
                 }
             }
@@ -99,12 +99,12 @@ namespace evnevia.Commands.FloorPlans
             List<AdditionalComponentViewModel> additionalComponentViewModels = new List<AdditionalComponentViewModel>();
             foreach (DocumentNodeViewModel vm in vms)
             {
-                // The suffix test is case-sensitive and ordinal only by culture rules, so a file
-                // ending in ".DWG" is skipped.
-                if (vm.Path.EndsWith(".dwg"))
+                // The suffix test ignores case, so a file ending in ".DWG" is read too.
+                if (vm.Path.EndsWith(".dwg", StringComparison.OrdinalIgnoreCase))
                 {
-                    List<ConduitViewModel> tempCVMs = _mainWindowViewModel.FloorPlansPageViewModel.GetConduits(vm.Path);
-                    List<AdditionalComponentViewModel> tempAVMs = _mainWindowViewModel.FloorPlansPageViewModel.GetAdditionalComponents(vm.Path);
+                    var floorPlans = _floorPlansPageViewModel ?? _mainWindowViewModel.FloorPlansPageViewModel;
+                    List<ConduitViewModel> tempCVMs = floorPlans.GetConduits(vm.Path);
+                    List<AdditionalComponentViewModel> tempAVMs = floorPlans.GetAdditionalComponents(vm.Path);
 
                     // Each row is stamped with its source drawing so the merged report can tell
                     // rows from different drawings apart.
@@ -149,7 +149,7 @@ namespace evnevia.Commands.FloorPlans
                 if (!String.IsNullOrEmpty(excelPath))
                     MessageBox.Show("Success");
             }
-            catch { } finally {  Mouse.OverrideCursor = null; }
+            catch (Exception ex) { MessageBox.Show(ex.Message); } finally {  Mouse.OverrideCursor = null; }
 
         }
     }

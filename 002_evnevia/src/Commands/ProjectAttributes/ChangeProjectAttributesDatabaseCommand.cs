@@ -35,26 +35,34 @@ namespace evnevia.Commands.ProjectAttributes
 
             if (openFileDialog.ShowDialog() == true)
             {
-                // Writes to the project at FilePath; the table must already exist, as ensured when
-                // the project was opened.
-                using (var conn = new SQLiteConnection($"Data Source={_mainWindowViewModel.FilePath};Version=3;"))
+                // A missing project path or a failed write is shown as a message.
+                try
                 {
-                    conn.Open();
-
-                    // An upsert keeps one row per name, which needs Name to be unique or the
-                    // conflict clause fails.
-                    string insertSql = @"INSERT INTO Settings (Name, Value) VALUES (@Name, @Value) ON CONFLICT(Name) DO UPDATE SET Value = excluded.Value;";
-                    using (var cmd = new SQLiteCommand(insertSql, conn))
+                    // Writes to the project at FilePath; the table must already exist, as ensured when
+                    // the project was opened.
+                    using (var conn = new SQLiteConnection($"Data Source={_mainWindowViewModel.FilePath};Version=3;"))
                     {
-                        cmd.Parameters.AddWithValue("@Name", "ProjectAttributeFilePath");
-                        cmd.Parameters.AddWithValue("@Value", openFileDialog.FileName ?? "");
+                        conn.Open();
 
-                        cmd.ExecuteNonQuery();
-                        // The view models are updated only after the write succeeds, so they never
-                        // show a path the database lacks.
-                        _mainWindowViewModel.CurrentProjectAttributesFile = openFileDialog.FileName;
-                        _svm.PathToProjectAttributes = openFileDialog.FileName;
+                        // An upsert keeps one row per name, which needs Name to be unique or the
+                        // conflict clause fails.
+                        string insertSql = @"INSERT INTO Settings (Name, Value) VALUES (@Name, @Value) ON CONFLICT(Name) DO UPDATE SET Value = excluded.Value;";
+                        using (var cmd = new SQLiteCommand(insertSql, conn))
+                        {
+                            cmd.Parameters.AddWithValue("@Name", "ProjectAttributeFilePath");
+                            cmd.Parameters.AddWithValue("@Value", openFileDialog.FileName ?? "");
+
+                            cmd.ExecuteNonQuery();
+                            // The view models are updated only after the write succeeds, so they never
+                            // show a path the database lacks.
+                            _mainWindowViewModel.CurrentProjectAttributesFile = openFileDialog.FileName;
+                            _svm.PathToProjectAttributes = openFileDialog.FileName;
+                        }
                     }
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show(ex.Message);
                 }
             }
         }

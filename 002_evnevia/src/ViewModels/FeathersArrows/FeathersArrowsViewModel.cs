@@ -43,8 +43,10 @@ namespace evnevia.ViewModels.FeathersArrows
                 // drawing is never kept.
                 SelectedDeviceFrom = null;
                 selectedDocumentFrom = value;
-                // A null document or a failed read is swallowed. The lists then keep earlier
-                // contents, and if only the cable read fails, devices are new but cables are old.
+                // The lists are emptied first, so a null document or a failed read, which is
+                // swallowed, leaves nothing of the previous drawing to pick from.
+                DevicesFrom = new List<GalririoItemViewModel>();
+                CablesFrom = new List<string>();
                 try
                 {
                     // The wait cursor is application-wide, and finally always restores the default
@@ -78,6 +80,8 @@ namespace evnevia.ViewModels.FeathersArrows
             {
                 SelectedDeviceTo = null;
                 selectedDocumentTo = value;
+                DevicesTo = new List<GalririoItemViewModel>();
+                CablesTo = new List<string>();
                 try
                 {
                     Mouse.OverrideCursor = Cursors.Wait;
@@ -139,16 +143,16 @@ namespace evnevia.ViewModels.FeathersArrows
                 docs.Add(new DocumentViewModel() {Name = System.IO.Path.GetFileNameWithoutExtension(file), FilePath = file, Type = System.IO.Path.GetExtension(file) });
             }
 
-            // Open documents come first. EndsWith is case-sensitive, so a file ending in ".DWG" is
-            // left out. The two lists are separate collections.
-            DocumentsFrom = new ObservableCollection<DocumentViewModel>(mainWindowViewModel.Documents.Where(x => x.FilePath.EndsWith(".dwg")).ToList());
-            DocumentsTo = new ObservableCollection<DocumentViewModel>(mainWindowViewModel.Documents.Where(x => x.FilePath.EndsWith(".dwg")).ToList());
+            // Open documents come first. EndsWith ignores case, so a file ending in ".DWG" is
+            // listed too. The two lists are separate collections.
+            DocumentsFrom = new ObservableCollection<DocumentViewModel>(mainWindowViewModel.Documents.Where(x => x.FilePath.EndsWith(".dwg", StringComparison.OrdinalIgnoreCase)).ToList());
+            DocumentsTo = new ObservableCollection<DocumentViewModel>(mainWindowViewModel.Documents.Where(x => x.FilePath.EndsWith(".dwg", StringComparison.OrdinalIgnoreCase)).ToList());
 
             foreach (var one in docs)
             {
                 // Files already open are skipped by path. Checking DocumentsFrom alone works
                 // because both lists get the same entries, and the same instance goes into both.
-                if(one.FilePath.EndsWith(".dwg") && !DocumentsFrom.Select(x=>x.FilePath).Contains(one.FilePath))
+                if(one.FilePath.EndsWith(".dwg", StringComparison.OrdinalIgnoreCase) && !DocumentsFrom.Select(x=>x.FilePath).Contains(one.FilePath))
                 {
                     DocumentsFrom.Add(one);
                     DocumentsTo.Add(one);
