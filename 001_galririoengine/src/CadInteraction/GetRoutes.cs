@@ -72,6 +72,10 @@ namespace galririo_engine.CadInteraction
                 }
             }
 
+            // Only the temporary copy is deleted, never the source drawing.
+            if (hasAnotherPath)
+                File.Delete(Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\Temp\\" + fileName);
+
             // Сортировка коллекции routes по свойству Model
             routes = new ObservableCollection<Route>(routes.OrderBy(x => x.Model));
 

@@ -91,7 +91,7 @@ namespace evnevia.Commands.Documents
 
             foreach (DocumentNodeViewModel document in documents)
             {
-                if (document.Path.EndsWith(".dwg"))
+                if (document.Path.EndsWith(".dwg", StringComparison.OrdinalIgnoreCase))
                 {
                     List<GalririoItemViewModel> docDevices = _mainWindowViewModel.EquipmentListPageViewModel.GetDevices(document.Path, removeCopy: true);
 

@@ -31,7 +31,7 @@ namespace evnevia.Commands.Documents
                 {
                     Mouse.OverrideCursor = Cursors.Wait;
 
-                    if (document.Path.EndsWith(".dwg"))
+                    if (document.Path.EndsWith(".dwg", System.StringComparison.OrdinalIgnoreCase))
                     {
                         // Every other selection is cleared first so exactly one document is marked
                         // selected before the pages read the selection.
@@ -67,7 +67,7 @@ namespace evnevia.Commands.Documents
 
                         // A file from the folder view is not a document node, so nothing is marked
                         // selected and the path is passed to each page directly.
-                        if (file.FilePath.EndsWith(".dwg"))
+                        if (file.FilePath.EndsWith(".dwg", System.StringComparison.OrdinalIgnoreCase))
                         {
                             foreach (DocumentViewModel doc in _mainWindowViewModel.Documents)
                                 doc.IsSelected = false;

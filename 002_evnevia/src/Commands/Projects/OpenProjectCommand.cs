@@ -33,7 +33,8 @@ namespace evnevia.Commands.Projects
             if (sfd.ShowDialog() == true)
             {
                 // A failed open puts back the project that the window had.
-                var previous = (_mainWindowViewModel.CurrentProjectAttributesFile, _mainWindowViewModel.CurrentProject, _mainWindowViewModel.FilePath, _mainWindowViewModel.Documents);
+                var previous = (_mainWindowViewModel.CurrentProjectAttributesFile, _mainWindowViewModel.CurrentProject, _mainWindowViewModel.FilePath,
+                    _mainWindowViewModel.Documents, _mainWindowViewModel.DocumentNodes);
                 try
                 {
 
@@ -77,7 +78,8 @@ namespace evnevia.Commands.Projects
                 catch 
                 {
                     // The context made the refused file current; the window keeps its own project.
-                    (_mainWindowViewModel.CurrentProjectAttributesFile, _mainWindowViewModel.CurrentProject, _mainWindowViewModel.FilePath, _mainWindowViewModel.Documents) = previous;
+                    (_mainWindowViewModel.CurrentProjectAttributesFile, _mainWindowViewModel.CurrentProject, _mainWindowViewModel.FilePath,
+                        _mainWindowViewModel.Documents, _mainWindowViewModel.DocumentNodes) = previous;
                     Settings.Default.CurrentProject = _mainWindowViewModel.FilePath;
                     Settings.Default.Save();
                     MessageBox.Show("Please, check that you try to load a correct project");
