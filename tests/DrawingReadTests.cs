@@ -54,33 +54,19 @@ namespace GalririoProjectManager.Tests
             string path;
             using (var drawing = new Drawing())
             {
-                var reference = drawing.Insert(drawing.DeviceBlock("DEV"), 0, 0, DeviceAttributes("SW-01"));
-                reference.ScaleFactors = new Autodesk.AutoCAD.Geometry.Scale3d(2, 2, 2);
+                var block = drawing.DeviceBlock("DEV");
+                drawing.Insert(block, 0, 0, DeviceAttributes("SW-01")).ScaleFactors = new Autodesk.AutoCAD.Geometry.Scale3d(2, 2, 2);
+                // Mirrored: a negative X scale still gives stubs of length 12.
+                drawing.Insert(block, 0, 0, DeviceAttributes("SW-02")).ScaleFactors = new Autodesk.AutoCAD.Geometry.Scale3d(-2, 2, 2);
                 path = drawing.Save(folder, "scaled.dwg");
             }
 
-            var device = (Device)GetInfo.GetItems(path).Single(x => x.Type == "Device");
+            var devices = GetInfo.GetItems(path).OfType<Device>().ToList();
 
-            Assert.Equal((-12.0, 0.0), (device.Ins.Single().X, device.Ins.Single().Y));
-            Assert.Equal((32.0, 20.0), (device.Outs.Single().X, device.Outs.Single().Y));
-        }
-
-        [Fact]
-        public void MirroredBlockKeepsItsConnectorStubs()
-        {
-            var folder = Drawing.TempFolder();
-            string path;
-            using (var drawing = new Drawing())
-            {
-                var reference = drawing.Insert(drawing.DeviceBlock("DEV"), 0, 0, DeviceAttributes("SW-01"));
-                reference.ScaleFactors = new Autodesk.AutoCAD.Geometry.Scale3d(-2, 2, 2);
-                path = drawing.Save(folder, "mirrored.dwg");
-            }
-
-            var device = (Device)GetInfo.GetItems(path).Single(x => x.Type == "Device");
-
-            Assert.Equal((-32.0, 20.0), (device.Ins.Single().X, device.Ins.Single().Y));
-            Assert.Equal((12.0, 0.0), (device.Outs.Single().X, device.Outs.Single().Y));
+            Assert.Equal((-12.0, 0.0), (devices[0].Ins.Single().X, devices[0].Ins.Single().Y));
+            Assert.Equal((32.0, 20.0), (devices[0].Outs.Single().X, devices[0].Outs.Single().Y));
+            Assert.Equal((-32.0, 20.0), (devices[1].Ins.Single().X, devices[1].Ins.Single().Y));
+            Assert.Equal((12.0, 0.0), (devices[1].Outs.Single().X, devices[1].Outs.Single().Y));
         }
 
         [Fact]

@@ -97,12 +97,12 @@ namespace evnevia.Commands.FloorPlans
 
             List<ConduitViewModel> conduitViewModels = new List<ConduitViewModel>();
             List<AdditionalComponentViewModel> additionalComponentViewModels = new List<AdditionalComponentViewModel>();
+            var floorPlans = _floorPlansPageViewModel ?? _mainWindowViewModel.FloorPlansPageViewModel;
             foreach (DocumentNodeViewModel vm in vms)
             {
                 // The suffix test ignores case, so a file ending in ".DWG" is read too.
                 if (vm.Path.EndsWith(".dwg", StringComparison.OrdinalIgnoreCase))
                 {
-                    var floorPlans = _floorPlansPageViewModel ?? _mainWindowViewModel.FloorPlansPageViewModel;
                     List<ConduitViewModel> tempCVMs = floorPlans.GetConduits(vm.Path);
                     List<AdditionalComponentViewModel> tempAVMs = floorPlans.GetAdditionalComponents(vm.Path);
 
